@@ -27,7 +27,7 @@ namespace SigsamConsole
         }
 
         // 添付CSV
-        [OptionList('a', "attached_files", Separator = ',',
+        [Option('a', "attached_files", Separator = ',',
           HelpText = "添付するファイルをカンマ区切りで入力してください。")]
         public IList<string> AttacheFiles
         {
@@ -45,7 +45,7 @@ namespace SigsamConsole
         }
 
         // 申請者情報
-        [OptionList('p', "applicant",Separator = ',',
+        [Option('p', "applicant",Separator = ',',
           HelpText = "申請者情報を入力してください。") ]
         public IList<string> ApplicantInfo
         {
@@ -54,7 +54,7 @@ namespace SigsamConsole
         }
 
         // 社労士情報
-        [OptionList('r', "syaroushi", Separator = ',',
+        [Option('r', "syaroushi", Separator = ',',
           HelpText = "社労士情報を入力してください。")]
         public IList<string> SyaroushiInfo
         {

@@ -30,7 +30,7 @@ namespace SigsamConsole
         {
 
             var options = new Options();
-            bool arg_check = CommandLine.Parser.Default.ParseArguments(args, options);
+            bool arg_check = CommandLine.Parser.Default.ParseArguments(() => options, args).Tag == ParserResultType.Parsed;
 
             if(arg_check)
             {
@@ -55,7 +55,7 @@ namespace SigsamConsole
                     // Picks the first free folder named Id(1) to Id(999); if all 999 exist, the
                     // last name, Id(999), is reused.
                     for(int i = 1; i <= 999; i++){
-                        output_path = options.OutputDir + "\\" + csv_batch_header_document_arg.procedure.Id + "(" + i + ")";
+                        output_path = options.OutputDir + Path.DirectorySeparatorChar + csv_batch_header_document_arg.procedure.Id + "(" + i + ")";
                         if(!(System.IO.Directory.Exists(output_path)))
                         {
                             // 空きあり。繰り返し終了
@@ -185,7 +185,7 @@ namespace SigsamConsole
                     sinsei_dic.Add(procedure.ApplicationFormName, sinsei_info);
 
                     //CSVを添付書類として配置する
-                    File.Copy(options.CsvFile, output_path + "\\" + Path.GetFileName(options.CsvFile));
+                    File.Copy(options.CsvFile, output_path + Path.DirectorySeparatorChar + Path.GetFileName(options.CsvFile));
                     EgovXmlDocument csv_info = new EgovXmlDocument();
                     csv_info.GenerateAttachmentComponentInfo();
                     csv_info.EditWithXPath(procedure.AgencyId, "//手続番号/受付行政機関ID");
@@ -207,7 +207,7 @@ namespace SigsamConsole
                     // 添付ファイル
                     foreach(var i in options.AttacheFiles) 
                     {
-                        File.Copy(i, output_path + "\\" + Path.GetFileName(i));
+                        File.Copy(i, output_path + Path.DirectorySeparatorChar + Path.GetFileName(i));
                         EgovXmlDocument attachment_info = new EgovXmlDocument();
                         attachment_info.GenerateAttachmentComponentInfo();
                         attachment_info.EditWithXPath(procedure.AgencyId, "//手続番号/受付行政機関ID");
@@ -267,7 +267,7 @@ namespace SigsamConsole
                         zip.AddDirectory(options.SetDir);
                         // The zip is written inside the folder it compresses; a name such as a.zip
                         // results in SetDir\a.zip.
-                        zip.Save(options.SetDir + "\\" + options.ZipFile);
+                        zip.Save(options.SetDir + Path.DirectorySeparatorChar + options.ZipFile);
                     }
                 }
             }

@@ -73,9 +73,9 @@ namespace SigsamConsole.Core
                 {
                     // The first row holds the submitter id, the FD serial number and a yyyyMMdd
                     // date in columns 1 to 3.
-                    teishutsumoto_id = csvReader.CurrentRecord.ElementAt(1);
-                    fd_tsuban = csvReader.CurrentRecord.ElementAt(2);
-                    string time = csvReader.CurrentRecord.ElementAt(3);
+                    teishutsumoto_id = csvReader.Context.Record.ElementAt(1);
+                    fd_tsuban = csvReader.Context.Record.ElementAt(2);
+                    string time = csvReader.Context.Record.ElementAt(3);
                     int gamon_year_int = int.Parse(time.Substring(0, 4));
                     int gamon_month_int = int.Parse(time.Substring(4, 2));
                     // A date shorter than 8 characters falls back to the month digits for the day,
@@ -93,29 +93,29 @@ namespace SigsamConsole.Core
                     teishutsu_hi = gamon_hi_int.ToString();
                     csv_flag = "";
 
-                }else if (csvReader.CurrentRecord.ElementAt(0) == "[kanri]")
+                }else if (csvReader.Context.Record.ElementAt(0) == "[kanri]")
                 {
                     csv_flag = "syaroushi";
                 }
                 else if (csv_flag == "syaroushi")
                 {
 
-                    gamon_syaroushi = csvReader.CurrentRecord.ElementAt(0);
+                    gamon_syaroushi = csvReader.Context.Record.ElementAt(0);
                     csv_flag = "office";
                 }
                 else if (csv_flag == "office")
                 {
 
                     // The office row needs at least 9 columns.
-                    gunshiku_kigo = csvReader.CurrentRecord.ElementAt(0);
-                    jigyosho_kigo = csvReader.CurrentRecord.ElementAt(1);
-                    jigyosho_bango = csvReader.CurrentRecord.ElementAt(2);
-                    postal_chiiki_code = csvReader.CurrentRecord.ElementAt(3);
-                    postal_kobetsu_code = csvReader.CurrentRecord.ElementAt(4);
-                    jusho_chiiki = csvReader.CurrentRecord.ElementAt(5);
-                    jigyosho_meisho = csvReader.CurrentRecord.ElementAt(6);
-                    jigyonushi_shimei = csvReader.CurrentRecord.ElementAt(7);
-                    string num = csvReader.CurrentRecord.ElementAt(8);
+                    gunshiku_kigo = csvReader.Context.Record.ElementAt(0);
+                    jigyosho_kigo = csvReader.Context.Record.ElementAt(1);
+                    jigyosho_bango = csvReader.Context.Record.ElementAt(2);
+                    postal_chiiki_code = csvReader.Context.Record.ElementAt(3);
+                    postal_kobetsu_code = csvReader.Context.Record.ElementAt(4);
+                    jusho_chiiki = csvReader.Context.Record.ElementAt(5);
+                    jigyosho_meisho = csvReader.Context.Record.ElementAt(6);
+                    jigyonushi_shimei = csvReader.Context.Record.ElementAt(7);
+                    string num = csvReader.Context.Record.ElementAt(8);
                     // The phone number must have three hyphen-separated parts, such as
                     // "03-1234-5678", or indexing number[1] or number[2] throws.
                     string[] number = num.Split('-');
@@ -127,7 +127,7 @@ namespace SigsamConsole.Core
 
                 }
                 // 被保険者個人データ
-                else if (csvReader.CurrentRecord.ElementAt(0) == "[data]")
+                else if (csvReader.Context.Record.ElementAt(0) == "[data]")
                 {
                     csv_flag = "data";
                 }
@@ -139,38 +139,38 @@ namespace SigsamConsole.Core
                     if (count == 0) {
 
                         //被保険者取得届
-                        if (csvReader.CurrentRecord.ElementAt(0) == "22007041")
+                        if (csvReader.Context.Record.ElementAt(0) == "22007041")
                         {
                             syutoku_count = "取得";
                             youshiki_tag = "A-360009-002_1";
                         }
                         //被保険者喪失届
-                        if (csvReader.CurrentRecord.ElementAt(0) == "22017041")
+                        if (csvReader.Context.Record.ElementAt(0) == "22017041")
                         {
                             syutoku_count = "喪失";
                             youshiki_tag = "A-360010-002_1";
                         }
                         //被保険者月変届
-                        if (csvReader.CurrentRecord.ElementAt(0) == "22217041")
+                        if (csvReader.Context.Record.ElementAt(0) == "22217041")
                         {
                             syutoku_count = "月変";
                             youshiki_tag = "A-360003-002_1";
                         }
                         //被保険者算定届
-                        if (csvReader.CurrentRecord.ElementAt(0) == "22257041")
+                        if (csvReader.Context.Record.ElementAt(0) == "22257041")
                         {
                             syutoku_count = "算定";
                             youshiki_tag = "A-360002-002_1";
                         }
                         //被保険者賞与届
-                        if (csvReader.CurrentRecord.ElementAt(0) == "22657041")
+                        if (csvReader.Context.Record.ElementAt(0) == "22657041")
                         {
                             syutoku_count = "賞与";
                             youshiki_tag = "A-360052-002_1";
                         }
                        
                         //被保険者住所変更届
-                        if (csvReader.CurrentRecord.ElementAt(0) == "22187041")
+                        if (csvReader.Context.Record.ElementAt(0) == "22187041")
                         {
                             syutoku_count = "住変";
                             youshiki_tag = "A-360140-002_1";
@@ -438,7 +438,7 @@ namespace SigsamConsole.Core
         /// </summary>
         public void Save(string output_dir) {
             System.IO.Directory.CreateDirectory(output_dir);
-            this.xml_document.Save(output_dir + "\\" + procedure.ApplicationFormId + "_01.xml");
+            this.xml_document.Save(output_dir + Path.DirectorySeparatorChar + procedure.ApplicationFormId + "_01.xml");
         }
     }
 }

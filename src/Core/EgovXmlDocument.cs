@@ -150,7 +150,7 @@ namespace SigsamConsole.Core
             {
                 file_name = "kousei" + date_time_string + ".xml";
             }
-            this.xml_document.Save(dir + "\\" + file_name);
+            this.xml_document.Save(dir + Path.DirectorySeparatorChar + file_name);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace SigsamConsole.Core
             foreach (string s in attached_file_path_list){
                 // Every attached file is opened before signing, so a missing file throws here, and
                 // the streams already opened are not closed.
-                FileStream fs = new FileStream(attached_file_dir + "\\" + s, FileMode.Open, FileAccess.Read);
+                FileStream fs = new FileStream(attached_file_dir + Path.DirectorySeparatorChar + s, FileMode.Open, FileAccess.Read);
                 fs_list.Add(fs);
                 Reference r = new Reference(fs_list[i]);
                 r.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";

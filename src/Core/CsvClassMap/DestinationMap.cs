@@ -9,7 +9,7 @@ namespace SigsamConsole.Core.CsvClassMap
     /// Maps CSV columns by position, so the first column is Id and the second is Name, with no
     /// header row used.
     /// </summary>
-    class DestinationMap : CsvClassMap<Destination>
+    class DestinationMap : ClassMap<Destination>
     {
         public DestinationMap()
         {

@@ -6,7 +6,7 @@ using SigsamConsole.Core.Property;
 namespace SigsamConsole.Core.CsvClassMap
 {
     // proceudure.csv用
-    sealed class ProcedureMap: CsvClassMap<Procedure>
+    sealed class ProcedureMap: ClassMap<Procedure>
     {
         /// <summary>
         /// Columns are bound by position, so procedure.csv must keep this column order; inserting a
