@@ -266,7 +266,7 @@ namespace SigsamConsole
                         zip.CompressionLevel = CompressionLevel.BestCompression;
                         zip.AddDirectory(options.SetDir);
                         // The zip is written inside the folder it compresses; a name such as a.zip
-                        // results in SetDir\a.zip.
+                        // results in SetDir/a.zip.
                         zip.Save(options.SetDir + Path.DirectorySeparatorChar + options.ZipFile);
                     }
                 }
