@@ -38,7 +38,7 @@ namespace SigsamConsole
                 {
                     // Only this mode creates the output directory; csv mode builds its paths under
                     // OutputDir.
-                    if (options.OutputDir.Length > 0)
+                    if (!string.IsNullOrEmpty(options.OutputDir))
                     {
                         System.IO.Directory.CreateDirectory(options.OutputDir);
                     }
@@ -84,6 +84,7 @@ namespace SigsamConsole
                             procedure = d;
                         }
                     }
+                    fin.Dispose();
 
                     //CSVの名前
                     //setxml 相対パス
@@ -107,13 +108,14 @@ namespace SigsamConsole
                         }
                         continue;
                     }
+                    fin2.Dispose();
 
                     //申請者はここ
                     Dictionary<string, string> applicant_dic = new Dictionary<string, string>();
                     foreach (var arg in options.ApplicantInfo)
                     {
                         string[] act;
-                        act = arg.Split(':');
+                        act = arg.Split(new[] { ':' }, 2);
                         // Only the part before the first colon is the key and only the part after
                         // it the value; later duplicate keys overwrite earlier ones.
                         applicant_dic[act[0]] = act[1];
@@ -137,7 +139,7 @@ namespace SigsamConsole
                     foreach (var arg in options.SyaroushiInfo)
                     {
                         string[] act;
-                        act = arg.Split(':');
+                        act = arg.Split(new[] { ':' }, 2);
                         syaroushi_dic[act[0]] = act[1];
                     }
                    
@@ -160,6 +162,11 @@ namespace SigsamConsole
 
                     //ファイルの電子署名に使う
                     Key xml_dsig_key = new Key();
+                    if (xml_dsig_key.certificate == null)
+                    {
+                        Console.Error.WriteLine("証明書が選択されませんでした。");
+                        return;
+                    }
 
                     //申請書の構成情報
                     Dictionary<string, EgovXmlDocument> sinsei_dic = new Dictionary<string, EgovXmlDocument>();

@@ -136,6 +136,8 @@ namespace SigsamConsole.Tests
             RunSecurity(arguments, "1", environment);
 
             Assert.True(File.Exists(Path.Combine(work, "out", "4950000005583000(2)", "kousei.xml")));
+
+            Assert.Contains("証明書が選択されませんでした。", RunSecurity(arguments, "", environment));
         }
 
         static XmlDocument Load(string path)

@@ -241,6 +241,7 @@ namespace SigsamConsole.Core
                     procedure = tmp;
                 }
             }
+            csv_head_reader.Dispose();
             StreamReader sr = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "Data/Xml/csv_general_slip.xml");
             string xml_text = sr.ReadToEnd();
             sr.Close();

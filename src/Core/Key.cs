@@ -36,8 +36,10 @@ namespace SigsamConsole.Core
             // 署名用証明書を一覧から選択する
             X509Certificate2Collection select = X509Certificate2UI.SelectFromCollection(diff, "証明書の選択", "署名用の証明書を選んでください。", X509SelectionFlag.SingleSelection);
 
-            // If the user cancels, the collection is empty and indexing it throws.
-            certificate = select[0];
+            // If the user cancels, the collection is empty and certificate stays null.
+            if (select.Count > 0){
+                certificate = select[0];
+            }
 
             store.Close();
         }

@@ -272,9 +272,8 @@ namespace SigsamConsole.Core
                 return true;
             }
 
-            // Unanchored with word boundaries, so an address embedded in other text also matches;
-            // the final domain label must be 2 to 4 letters.
-            Regex r = new Regex(@"\b[A-Z0-9._%+-]+@[A-Z0-9.-]+\.[A-Z]{2,4}\b",
+            // The whole string must be the address; the final domain label must be 2 to 4 letters.
+            Regex r = new Regex(@"^[A-Z0-9._%+-]+@[A-Z0-9.-]+\.[A-Z]{2,4}$",
             RegexOptions.IgnoreCase);
             Match m = r.Match(st);
 
@@ -300,8 +299,8 @@ namespace SigsamConsole.Core
                 return true;
             }
 
-            // Unanchored, so extra text around a pattern such as 03-1234-5678 still passes.
-            Regex rNum = new Regex(@"\d{2,4}-\d{2,4}-\d{4}");
+            // The whole string must be a number such as 03-1234-5678.
+            Regex rNum = new Regex(@"^\d{2,4}-\d{2,4}-\d{4}$");
             Match mNum = rNum.Match(st);
 
             //マッチしてたらtrue
