@@ -29,7 +29,7 @@ namespace SigsamConsole
         // 添付CSV
         [Option('a', "attached_files", Separator = ',',
           HelpText = "添付するファイルをカンマ区切りで入力してください。")]
-        public IList<string> AttacheFiles
+        public IList<string> AttachedFiles
         {
             get;
             set;

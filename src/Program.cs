@@ -48,14 +48,14 @@ namespace SigsamConsole
                 else if (options.Mode == "csv")
                 {
                     //csvのパス
-                    CsvBatchHeaderDocument csv_batch_header_document_arg = new CsvBatchHeaderDocument(options.CsvFile);
+                    CsvBatchHeaderDocument csv_batch_header_document = new CsvBatchHeaderDocument(options.CsvFile);
 
                     //出力先のパス  ここですべて
                     string output_path = "";
                     // Picks the first free folder named Id(1) to Id(999); if all 999 exist, the
                     // last name, Id(999), is reused.
                     for(int i = 1; i <= 999; i++){
-                        output_path = options.OutputDir + Path.DirectorySeparatorChar + csv_batch_header_document_arg.procedure.Id + "(" + i + ")";
+                        output_path = options.OutputDir + Path.DirectorySeparatorChar + csv_batch_header_document.procedure.Id + "(" + i + ")";
                         if(!(System.IO.Directory.Exists(output_path)))
                         {
                             // 空きあり。繰り返し終了
@@ -65,39 +65,39 @@ namespace SigsamConsole
 
                     // The batch header document is saved first, into the numbered folder chosen
                     // above.
-                    csv_batch_header_document_arg.Save(output_path);
+                    csv_batch_header_document.Save(output_path);
 
                     //手続の情報はここに
-                    var fin = new CsvReader(new StreamReader(AppDomain.CurrentDomain.BaseDirectory + @"Data/Csv/procedure.csv", Encoding.GetEncoding("shift_jis")));
-                    fin.Configuration.RegisterClassMap<Core.CsvClassMap.ProcedureMap>();
-                    var disposal_underway = fin.GetRecords<Procedure>();
+                    var procedure_reader = new CsvReader(new StreamReader(AppDomain.CurrentDomain.BaseDirectory + @"Data/Csv/procedure.csv", Encoding.GetEncoding("shift_jis")));
+                    procedure_reader.Configuration.RegisterClassMap<Core.CsvClassMap.ProcedureMap>();
+                    var procedures = procedure_reader.GetRecords<Procedure>();
                     var procedure = new Procedure();
-                    var setxml = "";
+                    var destination_csv_name = "";
 
                     //手続IDに基づいて提出先のCSVの名前を決める
-                    foreach (var d in disposal_underway)
+                    foreach (var d in procedures)
                     {
                         // Every matching row overwrites the earlier one, so with duplicate Ids the
                         // last matching row wins.
-                        if (csv_batch_header_document_arg.procedure.Id == d.Id){
-                            setxml = d.Destination;
+                        if (csv_batch_header_document.procedure.Id == d.Id){
+                            destination_csv_name = d.Destination;
                             procedure = d;
                         }
                     }
-                    fin.Dispose();
+                    procedure_reader.Dispose();
 
                     //CSVの名前
-                    //setxml 相対パス
-                    var setcsv = AppDomain.CurrentDomain.BaseDirectory + @"Data/Csv/" + setxml + ".csv";
+                    //destination_csv_name 相対パス
+                    var destination_csv_path = AppDomain.CurrentDomain.BaseDirectory + @"Data/Csv/" + destination_csv_name + ".csv";
 
 
                     //提出先の情報はここに
-                    var fin2 = new CsvReader(new StreamReader(setcsv, Encoding.GetEncoding("shift_jis")));
-                    fin2.Configuration.RegisterClassMap<Core.CsvClassMap.DestinationMap>();
-                    var disposal_underway2 = fin2.GetRecords<Destination>();
+                    var destination_reader = new CsvReader(new StreamReader(destination_csv_path, Encoding.GetEncoding("shift_jis")));
+                    destination_reader.Configuration.RegisterClassMap<Core.CsvClassMap.DestinationMap>();
+                    var destinations = destination_reader.GetRecords<Destination>();
                     var destination = new Destination();
 
-                    foreach (var d in disposal_underway2)
+                    foreach (var d in destinations)
                     {
                         //提出先識別子が一致したら
                         if (d.Id == options.DestinationNumber)
@@ -108,7 +108,7 @@ namespace SigsamConsole
                         }
                         continue;
                     }
-                    fin2.Dispose();
+                    destination_reader.Dispose();
 
                     //申請者はここ
                     Dictionary<string, string> applicant_dic = new Dictionary<string, string>();
@@ -212,7 +212,7 @@ namespace SigsamConsole
 
                     
                     // 添付ファイル
-                    foreach(var i in options.AttacheFiles) 
+                    foreach(var i in options.AttachedFiles) 
                     {
                         File.Copy(i, output_path + Path.DirectorySeparatorChar + Path.GetFileName(i));
                         EgovXmlDocument attachment_info = new EgovXmlDocument();
