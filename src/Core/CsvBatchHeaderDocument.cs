@@ -26,11 +26,11 @@ namespace SigsamConsole.Core
             string shikaku_syutoku_count = "";
             string hihuyosha_ido_count = "";
             string shikaku_soushitsu_count = "";
-            string jusho_sentei_count = "";
+            string jusho_henkou_count = "";
             string getsuhen_count = "";
-            string jigyou_nenmatsuhi_count = "";
-            string sanji_count = "";
-            string shounou_count = "";
+            string santei_kiso_count = "";
+            string shouyo_count = "";
+            string todokesho_goukei_count = "";
             string kokunen_shakai_shikaku_count = "";
             string kokunen_shakai_soushitsu_count = "";
             string kokunen_shakai_shibou_count = "";
@@ -50,7 +50,7 @@ namespace SigsamConsole.Core
             string teishutsu_nen = "";
             string teishutsu_tsuki = "";
             string teishutsu_hi = "";
-            string gamon_syaroushi = "";
+            string syaroushi_name = "";
             string tsuuchi_kibou = "";
             string tenpu_yusou = "";
             string tenpu_denshi = "";
@@ -65,7 +65,7 @@ namespace SigsamConsole.Core
             csvReader.Configuration.HasHeaderRecord = false;
             string csv_flag = "start";
             int count = 0;
-            string syutoku_count = "";
+            string todoke_kind = "";
 
             while (csvReader.Read())
             {
@@ -100,7 +100,7 @@ namespace SigsamConsole.Core
                 else if (csv_flag == "syaroushi")
                 {
 
-                    gamon_syaroushi = csvReader.Context.Record.ElementAt(0);
+                    syaroushi_name = csvReader.Context.Record.ElementAt(0);
                     csv_flag = "office";
                 }
                 else if (csv_flag == "office")
@@ -141,38 +141,38 @@ namespace SigsamConsole.Core
                         //被保険者取得届
                         if (csvReader.Context.Record.ElementAt(0) == "22007041")
                         {
-                            syutoku_count = "取得";
+                            todoke_kind = "取得";
                             youshiki_tag = "A-360009-002_1";
                         }
                         //被保険者喪失届
                         if (csvReader.Context.Record.ElementAt(0) == "22017041")
                         {
-                            syutoku_count = "喪失";
+                            todoke_kind = "喪失";
                             youshiki_tag = "A-360010-002_1";
                         }
                         //被保険者月変届
                         if (csvReader.Context.Record.ElementAt(0) == "22217041")
                         {
-                            syutoku_count = "月変";
+                            todoke_kind = "月変";
                             youshiki_tag = "A-360003-002_1";
                         }
                         //被保険者算定届
                         if (csvReader.Context.Record.ElementAt(0) == "22257041")
                         {
-                            syutoku_count = "算定";
+                            todoke_kind = "算定";
                             youshiki_tag = "A-360002-002_1";
                         }
                         //被保険者賞与届
                         if (csvReader.Context.Record.ElementAt(0) == "22657041")
                         {
-                            syutoku_count = "賞与";
+                            todoke_kind = "賞与";
                             youshiki_tag = "A-360052-002_1";
                         }
                        
                         //被保険者住所変更届
                         if (csvReader.Context.Record.ElementAt(0) == "22187041")
                         {
-                            syutoku_count = "住変";
+                            todoke_kind = "住変";
                             youshiki_tag = "A-360140-002_1";
                         }
 
@@ -186,53 +186,53 @@ namespace SigsamConsole.Core
             csvReader.Dispose();
 
             // The kind picks which per-kind count field is filled and the procedure id looked up
-            // below. An empty syutoku_count leaves code empty, so no procedure matches.
-            if (syutoku_count == "取得")
+            // below. An empty todoke_kind leaves code empty, so no procedure matches.
+            if (todoke_kind == "取得")
             {
                 shikaku_syutoku_count = count.ToString();
                 code = "4950000005583000"; 
             }
 
-            if ( syutoku_count == "喪失")
+            if ( todoke_kind == "喪失")
             {
                 shikaku_soushitsu_count = count.ToString();
                 code = "4950000005589000";
             }
 
-            if (syutoku_count == "月変")
+            if (todoke_kind == "月変")
             {
                 getsuhen_count = count.ToString();
                 code = "4950000005562000";
             }
 
 
-            if (syutoku_count == "算定")
+            if (todoke_kind == "算定")
             {
-                jigyou_nenmatsuhi_count = count.ToString();
+                santei_kiso_count = count.ToString();
                 code = "4950000005558000";
             }
 
-            if (syutoku_count == "賞与")
+            if (todoke_kind == "賞与")
             {
-                sanji_count = count.ToString();
+                shouyo_count = count.ToString();
                 code = "4950000005659000";
             }
 
-            if (syutoku_count == "住変")
+            if (todoke_kind == "住変")
             {
-                jusho_sentei_count = count.ToString();
+                jusho_henkou_count = count.ToString();
                 code = "4950000005724000";
             }
 
             // The total field always holds the full data row count, whatever the kind.
-            shounou_count = count.ToString();
+            todokesho_goukei_count = count.ToString();
             tsuuchi_kibou = "1";
             tenpu_yusou = "1";
 
             // 手続一覧から該当する手続を取得する
-            CsvReader csv_head_reader = new CsvReader(new StreamReader( AppDomain.CurrentDomain.BaseDirectory + "Data/Csv/procedure.csv", Encoding.GetEncoding("shift_jis")));
-            csv_head_reader.Configuration.RegisterClassMap<ProcedureMap>();
-            var procedures = csv_head_reader.GetRecords<Procedure>();
+            CsvReader procedure_reader = new CsvReader(new StreamReader( AppDomain.CurrentDomain.BaseDirectory + "Data/Csv/procedure.csv", Encoding.GetEncoding("shift_jis")));
+            procedure_reader.Configuration.RegisterClassMap<ProcedureMap>();
+            var procedures = procedure_reader.GetRecords<Procedure>();
             // If several rows share an Id, the last match wins. If none match, procedure keeps its
             // default values, so the form id and version written below come from that default.
             foreach (Procedure tmp in procedures)
@@ -241,7 +241,7 @@ namespace SigsamConsole.Core
                     procedure = tmp;
                 }
             }
-            csv_head_reader.Dispose();
+            procedure_reader.Dispose();
             StreamReader sr = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "Data/Xml/csv_general_slip.xml");
             string xml_text = sr.ReadToEnd();
             sr.Close();
@@ -250,21 +250,21 @@ namespace SigsamConsole.Core
 
             XmlNode youshiid = xml_document.SelectSingleNode("//様式ID");
             youshiid.InnerText =  procedure.ApplicationFormId;
-            XmlNode yosigne = xml_document.SelectSingleNode("//様式バージョン");
-            yosigne.InnerText = procedure.ApplicationFormVersion;
+            XmlNode youshiki_version = xml_document.SelectSingleNode("//様式バージョン");
+            youshiki_version.InnerText = procedure.ApplicationFormVersion;
             XmlNode stylesheet = xml_document.SelectSingleNode("//STYLESHEET");
             stylesheet.InnerText = procedure.ApplicationFormId + ".xsl"; 
 
             // The root element of the slip body is named after the form tag of the detected kind.
             XmlNode hokensha = xml_document.CreateElement(youshiki_tag);
 
-            XmlNode hokenshasyutoku = xml_document.CreateElement("FD識別情報x提出元ID");
-            hokenshasyutoku.InnerText = teishutsumoto_id;
-            hokensha.AppendChild(hokenshasyutoku);
+            XmlNode teishutsumoto_id_node = xml_document.CreateElement("FD識別情報x提出元ID");
+            teishutsumoto_id_node.InnerText = teishutsumoto_id;
+            hokensha.AppendChild(teishutsumoto_id_node);
 
-            XmlNode tuha = xml_document.CreateElement("FD識別情報xFD通番");
-            tuha.InnerText = fd_tsuban;
-            hokensha.AppendChild(tuha);
+            XmlNode fd_tsuban_node = xml_document.CreateElement("FD識別情報xFD通番");
+            fd_tsuban_node.InnerText = fd_tsuban;
+            hokensha.AppendChild(fd_tsuban_node);
 
             XmlNode sakuseinengappi = xml_document.CreateElement("作成年月日");
             XmlNode year_node = xml_document.CreateElement("年");
@@ -278,15 +278,15 @@ namespace SigsamConsole.Core
             sakuseinengappi.AppendChild(date_node);
             hokensha.AppendChild(sakuseinengappi);
 
-            XmlNode jigyosho = xml_document.CreateElement("事業所整理記号x郡市区記号");
-            jigyosho.InnerText = gunshiku_kigo;
-            hokensha.AppendChild(jigyosho);
+            XmlNode gunshiku_kigo_node = xml_document.CreateElement("事業所整理記号x郡市区記号");
+            gunshiku_kigo_node.InnerText = gunshiku_kigo;
+            hokensha.AppendChild(gunshiku_kigo_node);
 
-            XmlNode hokensha_kigo = xml_document.CreateElement("事業所整理記号x事業所記号");
+            XmlNode jigyosho_kigo_node = xml_document.CreateElement("事業所整理記号x事業所記号");
             // Converts the office symbol to full-width characters, as the slip expects; the other
             // fields are copied as read.
-            hokensha_kigo.InnerText = Strings.StrConv(jigyosho_kigo, VbStrConv.Wide, 0);
-            hokensha.AppendChild(hokensha_kigo);
+            jigyosho_kigo_node.InnerText = Strings.StrConv(jigyosho_kigo, VbStrConv.Wide, 0);
+            hokensha.AppendChild(jigyosho_kigo_node);
 
             XmlNode jigyosho_bangou = xml_document.CreateElement("事業所番号");
             jigyosho_bangou.InnerText = jigyosho_bango;
@@ -305,9 +305,9 @@ namespace SigsamConsole.Core
             hokenshasoushitsu.InnerText = shikaku_soushitsu_count;
             hokensha.AppendChild(hokenshasoushitsu);
 
-            XmlNode jushosentei = xml_document.CreateElement("届書総件数x住所変更届");
-            jushosentei.InnerText = jusho_sentei_count;
-            hokensha.AppendChild(jushosentei);
+            XmlNode jushohenkou = xml_document.CreateElement("届書総件数x住所変更届");
+            jushohenkou.InnerText = jusho_henkou_count;
+            hokensha.AppendChild(jushohenkou);
 
 
             XmlNode getsuheni = xml_document.CreateElement("届書総件数x月額変更届");
@@ -316,20 +316,20 @@ namespace SigsamConsole.Core
 
 
 
-            XmlNode jigyouhi = xml_document.CreateElement("届書総件数x算定基礎届");
-            jigyouhi.InnerText = jigyou_nenmatsuhi_count;
-            hokensha.AppendChild(jigyouhi);
+            XmlNode santeikiso = xml_document.CreateElement("届書総件数x算定基礎届");
+            santeikiso.InnerText = santei_kiso_count;
+            hokensha.AppendChild(santeikiso);
 
 
-            XmlNode sanjishihan = xml_document.CreateElement("届書総件数x賞与支払届");
-            sanjishihan.InnerText = sanji_count;
-            hokensha.AppendChild(sanjishihan);
+            XmlNode shouyoshiharai = xml_document.CreateElement("届書総件数x賞与支払届");
+            shouyoshiharai.InnerText = shouyo_count;
+            hokensha.AppendChild(shouyoshiharai);
 
 
             // Elements are appended in a fixed order that the slip layout depends on; counts never
             // set stay empty, not zero.
             XmlNode todokesho = xml_document.CreateElement("届書総件数x届書合計");
-            todokesho.InnerText = shounou_count;
+            todokesho.InnerText = todokesho_goukei_count;
 
 
 
@@ -364,17 +364,17 @@ namespace SigsamConsole.Core
             jigyosho_code_ko.InnerText = postal_kobetsu_code;
             hokensha.AppendChild(jigyosho_code_ko);
 
-            XmlNode jigyosho_geijuu = xml_document.CreateElement("事業所所在地x住所");
-            jigyosho_geijuu.InnerText = jusho_chiiki;
-            hokensha.AppendChild(jigyosho_geijuu);
+            XmlNode jigyosho_jusho = xml_document.CreateElement("事業所所在地x住所");
+            jigyosho_jusho.InnerText = jusho_chiiki;
+            hokensha.AppendChild(jigyosho_jusho);
 
             XmlNode jigyosho_namae = xml_document.CreateElement("事業所名称");
             jigyosho_namae.InnerText = jigyosho_meisho;
             hokensha.AppendChild(jigyosho_namae);
 
-            XmlNode shigyonanushi_namae = xml_document.CreateElement("事業主氏名");
-            shigyonanushi_namae.InnerText = jigyonushi_shimei;
-            hokensha.AppendChild(shigyonanushi_namae);
+            XmlNode jigyonushi_namae = xml_document.CreateElement("事業主氏名");
+            jigyonushi_namae.InnerText = jigyonushi_shimei;
+            hokensha.AppendChild(jigyonushi_namae);
 
             XmlNode tel_shigaikyokubango = xml_document.CreateElement("電話番号x市外局番");
             tel_shigaikyokubango.InnerText = tel_shigai;
@@ -400,9 +400,9 @@ namespace SigsamConsole.Core
             todokedenengappi.AppendChild(todokedenegappi_date);
             hokensha.AppendChild(todokedenengappi);
 
-            XmlNode shakai_rousisihan = xml_document.CreateElement("社会保険労務士の提出代行者名");
-            shakai_rousisihan.InnerText = gamon_syaroushi;
-            hokensha.AppendChild(shakai_rousisihan);
+            XmlNode syaroushi = xml_document.CreateElement("社会保険労務士の提出代行者名");
+            syaroushi.InnerText = syaroushi_name;
+            hokensha.AppendChild(syaroushi);
 
             XmlNode tuuti_kibousyu = xml_document.CreateElement("通知書希望形式");
             tuuti_kibousyu.InnerText = tsuuchi_kibou;
@@ -420,13 +420,13 @@ namespace SigsamConsole.Core
             nasi.InnerText = tenpu_nashi;
             hokensha.AppendChild(nasi);
 
-            XmlNode gunnshikushimei = xml_document.CreateElement("郡市区符号");
-            gunnshikushimei.InnerText = gyousei_kukaku_fugou;
-            hokensha.AppendChild(gunnshikushimei);
+            XmlNode gunshiku_fugou = xml_document.CreateElement("郡市区符号");
+            gunshiku_fugou.InnerText = gyousei_kukaku_fugou;
+            hokensha.AppendChild(gunshiku_fugou);
 
 
-            XmlNode kihufushimei = xml_document.CreateElement("Xmit");
-            hokensha.AppendChild(kihufushimei);
+            XmlNode xmit = xml_document.CreateElement("Xmit");
+            hokensha.AppendChild(xmit);
             // The template's root element must be named DataRoot, or the append below throws.
             XmlNode dataroot = xml_document.SelectSingleNode("DataRoot");
 
