@@ -115,22 +115,22 @@ namespace SigsamConsole.Core
         /// one more attachment entry, so duplicates are not merged.
         /// </summary>
         public void AddAttachedProperty(string file_name, string file_path){
-            XmlNode syosei = xml_document.SelectSingleNode("//構成情報");
+            XmlNode kousei = xml_document.SelectSingleNode("//構成情報");
 
             XmlNode attached = xml_document.CreateElement("添付書類属性情報");
             XmlNode syurui = xml_document.CreateElement("添付種別");
             syurui.InnerText = "添付";
             attached.AppendChild(syurui);
-            XmlNode kasyo = xml_document.CreateElement("添付書類名称");
-            kasyo.InnerText = file_name;
-            attached.AppendChild(kasyo);
+            XmlNode meisho = xml_document.CreateElement("添付書類名称");
+            meisho.InnerText = file_name;
+            attached.AppendChild(meisho);
             XmlNode file = xml_document.CreateElement("添付書類ファイル名称");
             file.InnerText = file_path;
             attached.AppendChild(file);
             XmlNode teishutsu = xml_document.CreateElement("提出情報");
             teishutsu.InnerText = "1";
             attached.AppendChild(teishutsu);
-            syosei.AppendChild(attached);
+            kousei.AppendChild(attached);
         }
 
         private void NotExistXmlDocumentError(){
@@ -188,24 +188,22 @@ namespace SigsamConsole.Core
             reference.Uri = "#" + HttpUtility.UrlEncode("構成情報");
             XmlDsigC14NTransform c14NTransform = new XmlDsigC14NTransform();
             reference.AddTransform(c14NTransform);
-            reference.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
+            reference.DigestMethod = SignedXml.XmlDsigSHA1Url;
             sx.AddReference(reference);
 
             // 添付ファイルへの参照を追加する
-            int i = 0;
             fs_list = new List<FileStream>();
             foreach (string s in attached_file_path_list){
                 // Every attached file is opened before signing, so a missing file throws here, and
                 // the streams already opened are not closed.
                 FileStream fs = new FileStream(attached_file_dir + Path.DirectorySeparatorChar + s, FileMode.Open, FileAccess.Read);
                 fs_list.Add(fs);
-                Reference r = new Reference(fs_list[i]);
-                r.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
+                Reference r = new Reference(fs);
+                r.DigestMethod = SignedXml.XmlDsigSHA1Url;
                 // The reference URI is the encoded file name, while its digest comes from the
                 // stream read from attached_file_dir.
                 r.Uri = HttpUtility.UrlEncode(s);
                 sx.AddReference(r);
-                i++;
             }
 
             // 署名用の秘密鍵
@@ -229,7 +227,7 @@ namespace SigsamConsole.Core
 
             // 署名結果を署名情報に追加する
             XmlElement et = sx.GetXml();
-            ((XmlElement)xml_document.GetElementsByTagName("署名情報")[0]).AppendChild(xml_document.ImportNode(et, true));
+            xml_document.GetElementsByTagName("署名情報")[0].AppendChild(xml_document.ImportNode(et, true));
         }
 
         public void AddAttachedFile(string path){
