@@ -90,7 +90,7 @@ namespace SigsamConsole.Core
         {
             // Plain substring list: a file name containing any entry anywhere is rejected,
             // including a half-width or full-width space.
-            string[] Haihu = {
+            string[] kinsoku_list = {
                 "－",   // －:全角ハイフン
                 "―",   // ―:全角横棒
                 "∥",   // 2本の平行線
@@ -107,7 +107,7 @@ namespace SigsamConsole.Core
             };
 
             // ファイル名[file_name]文字列の禁則文字チェック
-            foreach (var str in Haihu)
+            foreach (var str in kinsoku_list)
             {
                 if (st.IndexOf(str) >= 0)
                 {
